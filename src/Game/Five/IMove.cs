@@ -6,6 +6,13 @@ using System.Windows.Media.Imaging;
 namespace Game.Five
 {
     /// <summary>
+    /// A move of the game; callers only test its class.
+    /// </summary>
+    public interface IMove
+    {
+    }
+
+    /// <summary>
     /// Records a swap of sides; Save writes it as an Exchange element, but Load rebuilds only
     /// DropStone elements.
     /// </summary>
