@@ -28,6 +28,7 @@ namespace Example
             while (Run(app, app.RootFrame.Dispatcher.ProcessQueue))
             {
                 List<object> screen = Show(app);
+                Console.Write("> ");
                 string line = Console.ReadLine();
                 if (line == null || (line.Trim() == "back" && !app.RootFrame.CanGoBack))
                 {
