@@ -22,6 +22,8 @@ namespace Example
 {
     public static class Program
     {
+        private const string Usage = "? a number from the screen, 'N X Y', 'N = text' or 'back'";
+
         public static int Main()
         {
             App app = Launch();
@@ -86,7 +88,7 @@ namespace Example
             }
             else if (words.Length == 0 || !int.TryParse(words[0], out n) || n < 1 || n > screen.Count)
             {
-                Console.WriteLine("? a number from the screen, 'N X Y', 'N = text' or 'back'");
+                Console.WriteLine(Usage);
             }
             else if (words.Length == 3 && words[1] == "=" && screen[n - 1] is TextBox)
             {
@@ -102,7 +104,7 @@ namespace Example
             }
             else
             {
-                Console.WriteLine("? a number from the screen, 'N X Y', 'N = text' or 'back'");
+                Console.WriteLine(Usage);
             }
         }
 

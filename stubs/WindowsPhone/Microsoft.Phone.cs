@@ -38,7 +38,7 @@ namespace Microsoft.Phone.Controls
         /// </summary>
         public void GoBack()
         {
-            Dispatcher.BeginInvoke(() => Show(backStack.Pop(), null, false));
+            Dispatcher.BeginInvoke(() => Show(backStack.Pop(), false));
         }
 
         private void Open(Uri source)
@@ -49,19 +49,19 @@ namespace Microsoft.Phone.Controls
             {
                 if (NavigationFailed != null)
                 {
-                    NavigationFailed(this, new NavigationFailedEventArgs(source));
+                    NavigationFailed(this, new NavigationFailedEventArgs());
                 }
                 return;
             }
             Type type = app.GetType(root.Attribute(XamlLoader.XamlNamespace + "Class").Value, true);
             PhoneApplicationPage page = (PhoneApplicationPage)Activator.CreateInstance(type);
             page.NavigationService = new NavigationService(this);
-            Show(page, source, true);
+            Show(page, true);
         }
 
-        private void Show(PhoneApplicationPage page, Uri source, bool forward)
+        private void Show(PhoneApplicationPage page, bool forward)
         {
-            NavigationEventArgs args = new NavigationEventArgs(source);
+            NavigationEventArgs args = new NavigationEventArgs();
             PhoneApplicationPage from = Content as PhoneApplicationPage;
             if (from != null)
             {

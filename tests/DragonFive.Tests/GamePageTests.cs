@@ -133,13 +133,19 @@ namespace DragonFive.Tests
             Assert.Equal(1, Stones());
         }
 
-        [Fact]
-        public void PlayersFiveMakesTheComputerResign()
+        // The player, Black, makes five on the row y = 1.
+        private void PlayersFive()
         {
             Start();
             Play(3, 1, 0, 14, 4, 1, 14, 14, 5, 1, 14, 0, 6, 1, 0, 7);
             TapCell(7, 1);
             phone.Tap("Move");
+        }
+
+        [Fact]
+        public void PlayersFiveMakesTheComputerResign()
+        {
+            PlayersFive();
             AssertEndingAndReview("Congratulations, You Win!", 3, 1, 4, 1, 5, 1, 6, 1, 7, 1);
         }
 
@@ -167,10 +173,7 @@ namespace DragonFive.Tests
         [Fact]
         public void ReviewStepsBackAndForwardThroughTheMoves()
         {
-            Start();
-            Play(3, 1, 0, 14, 4, 1, 14, 14, 5, 1, 14, 0, 6, 1, 0, 7);
-            TapCell(7, 1);
-            phone.Tap("Move");
+            PlayersFive();
             phone.Tap("OK");
             Image last = ChessBoard.StoneArray[7, 1].IMG;
             Image before = ChessBoard.StoneArray[6, 1].IMG;

@@ -20,6 +20,9 @@ namespace DragonFive.Tests
             ExaminedPattern.UseBanRules = false;
         }
 
+        // Black's last stone makes five on the row y = 5.
+        private static readonly int[] BlackFive = { 3, 5, 0, 0, 4, 5, 14, 14, 5, 5, 0, 14, 6, 5, 14, 0, 7, 5 };
+
         // Stones alternate from black, as the board gives them.
         private static void Play(params int[] cells)
         {
@@ -49,7 +52,7 @@ namespace DragonFive.Tests
         [Fact]
         public void ComputerResignsWhenThePlayerMadeFive()
         {
-            Play(3, 5, 0, 0, 4, 5, 14, 14, 5, 5, 0, 14, 6, 5, 14, 0, 7, 5);
+            Play(BlackFive);
             Assert.IsType<ResignMove>(FiveGameAIEngine.FindBestMove());
         }
 
@@ -70,7 +73,7 @@ namespace DragonFive.Tests
             Assert.IsType<WinByBanRuleMove>(FiveGameAIEngine.FindBestMove());
             // a five still wins
             ChessBoard.ResetMoves();
-            Play(3, 5, 0, 0, 4, 5, 14, 14, 5, 5, 0, 14, 6, 5, 14, 0, 7, 5);
+            Play(BlackFive);
             Assert.IsType<ResignMove>(FiveGameAIEngine.FindBestMove());
         }
 
@@ -92,7 +95,7 @@ namespace DragonFive.Tests
             }
             Assert.Equal(FriendlyExaminedPattern.Overline, ExaminedPattern.Examine(board, 4, 4, StoneColor.White).Friendly);
 
-            Play(3, 5, 0, 0, 4, 5, 14, 14, 5, 5, 0, 14, 6, 5, 14, 0, 7, 5);
+            Play(BlackFive);
             List<Image> images = ExaminedPattern.Examine(ChessBoard.GetStoneArray(), 7, 5, StoneColor.Black).GetImages();
             Assert.Equal(Enumerable.Range(3, 5).Select(x => ChessBoard.StoneArray[x, 5].IMG).OrderBy(i => i.GetHashCode()),
                 images.OrderBy(i => i.GetHashCode()));
