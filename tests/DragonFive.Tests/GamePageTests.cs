@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using Game.Five;
 using Xunit;
 
@@ -62,10 +61,7 @@ namespace DragonFive.Tests
             Assert.False(phone.Named<Button>("withdrawButton").IsEnabled);
             Assert.False(phone.Named<Canvas>("chessboard").IsHitTestVisible);
             Assert.Equal(Visibility.Collapsed, phone.Named<Image>("crosscursor").Visibility);
-            Storyboard gameOver = (Storyboard)phone.Page.FindName("gameOver");
-            Assert.True(gameOver.IsBegun);
-            Assert.Equal(Enumerable.Range(0, line.Length / 2).Select(i => ChessBoard.StoneArray[line[2 * i], line[2 * i + 1]].IMG).OrderBy(i => i.GetHashCode()),
-                gameOver.Children.Select(c => c.GetValue(Storyboard.TargetProperty)).OrderBy(i => i.GetHashCode()));
+            phone.AssertFlashing(Enumerable.Range(0, line.Length / 2).Select(i => ChessBoard.StoneArray[line[2 * i], line[2 * i + 1]].IMG));
         }
 
         [Fact]
@@ -179,7 +175,7 @@ namespace DragonFive.Tests
             Image before = ChessBoard.StoneArray[6, 1].IMG;
             phone.Tap(Arrow(0));
             Assert.Equal(Visibility.Collapsed, last.Visibility);
-            Assert.False(((Storyboard)phone.Page.FindName("gameOver")).IsBegun);
+            Assert.False(phone.GameOver.IsBegun);
             phone.Tap(Arrow(1));
             Assert.Equal(Visibility.Collapsed, ChessBoard.StoneArray[0, 7].IMG.Visibility);
             phone.Tap(Arrow(2));

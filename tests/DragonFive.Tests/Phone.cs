@@ -6,8 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using Game.Five;
 using Microsoft.Phone.Controls;
+using Xunit;
 
 namespace DragonFive.Tests
 {
@@ -78,6 +80,16 @@ namespace DragonFive.Tests
         {
             App.RootFrame.GoBack();
             Run();
+        }
+
+        public Storyboard GameOver { get { return (Storyboard)Page.FindName("gameOver"); } }
+
+        // The game-over storyboard is begun on exactly these stones.
+        public void AssertFlashing(IEnumerable<Image> stones)
+        {
+            Assert.True(GameOver.IsBegun);
+            Assert.Equal(stones.OrderBy(i => i.GetHashCode()),
+                GameOver.Children.Select(c => c.GetValue(Storyboard.TargetProperty)).OrderBy(i => i.GetHashCode()));
         }
 
         public bool IsOpen(string dialog)

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using Game.Five;
 using Xunit;
 
@@ -70,10 +69,7 @@ namespace DragonFive.Tests
             Assert.False(phone.Named<Button>("submitButton").IsEnabled);
             Assert.False(phone.Named<Button>("withdrawButton").IsEnabled);
             Assert.Equal(Visibility.Collapsed, phone.Named<Image>("crosscursor").Visibility);
-            Storyboard gameOver = (Storyboard)phone.Page.FindName("gameOver");
-            Assert.True(gameOver.IsBegun);
-            Assert.Equal(Enumerable.Range(3, 5).Select(x => ChessBoard.StoneArray[x, 1].IMG).OrderBy(i => i.GetHashCode()),
-                gameOver.Children.Select(c => c.GetValue(Storyboard.TargetProperty)).OrderBy(i => i.GetHashCode()));
+            phone.AssertFlashing(Enumerable.Range(3, 5).Select(x => ChessBoard.StoneArray[x, 1].IMG));
         }
     }
 }
