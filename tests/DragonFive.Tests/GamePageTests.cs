@@ -184,6 +184,12 @@ namespace DragonFive.Tests
             phone.Tap(Arrow(3));
             Assert.Equal(Visibility.Visible, last.Visibility);
             Assert.Equal(Visibility.Visible, before.Visibility);
+            // a jump to move 9, (6, 1), then a step back
+            ChessBoard.GoToMove(9);
+            phone.Tap(Arrow(0));
+            Assert.Equal(Visibility.Collapsed, before.Visibility);
+            ChessBoard.GoToMove(11);
+            Assert.Equal(Visibility.Visible, before.Visibility);
         }
 
         [Fact]

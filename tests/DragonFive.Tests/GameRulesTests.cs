@@ -42,11 +42,21 @@ namespace DragonFive.Tests
         }
 
         [Fact]
-        public void ComputerBlocksThePlayersFive()
+        public void ComputerBlocksThePlayersFiveFourAndThreeWithItsOwnStone()
         {
             Play(3, 5, 2, 5, 4, 5, 12, 0, 5, 5, 12, 14, 6, 5);
             DropStoneMove move = Assert.IsType<DropStoneMove>(FiveGameAIEngine.FindBestMove());
             Assert.Equal((7, 5), (move.X, move.Y));
+            // Black's four at (7, 7) can't be refuted: after White's (8, 7), (7, 8) is a double four.
+            ChessBoard.ResetMoves();
+            Play(4, 7, 3, 7, 5, 7, 3, 4, 6, 7, 7, 11, 4, 5, 14, 0, 5, 6, 14, 14, 7, 9, 0, 14, 7, 10);
+            move = Assert.IsType<DropStoneMove>(FiveGameAIEngine.FindBestMove());
+            Assert.Equal((7, 7, StoneColor.White), (move.X, move.Y, move.Pattern.color));
+            // Black's three on the row y = 7
+            ChessBoard.ResetMoves();
+            Play(7, 7, 6, 8, 9, 7, 7, 9, 7, 6);
+            move = Assert.IsType<DropStoneMove>(FiveGameAIEngine.FindBestMove());
+            Assert.Equal((8, 7, StoneColor.White), (move.X, move.Y, move.Pattern.color));
         }
 
         [Fact]

@@ -110,16 +110,16 @@ namespace Game.Five
         public static void GoToMove(int num)
         {
             if (Mode != GameMode.ReviewMode) return;
-            // num is one-based; only moves after num are hidden, and earlier moves are not made
-            // visible again.
+            // num is one-based; moves up to num are shown and moves after num are hidden.
             if (num > moves.Count || num < 1) return;
-            for (int i = num + 1; i <= moves.Count; i++)
+            ReviewMove = num;
+            for (int i = 1; i <= moves.Count; i++)
             {
                 IMove im = moves[i - 1];
                 if (im is DropStoneMove)
                 {
                     DropStoneMove sm = im as DropStoneMove;
-                    sm.IMG.Visibility = Visibility.Collapsed;
+                    sm.IMG.Visibility = i > num ? Visibility.Collapsed : Visibility.Visible;
                 }
             }
         }
@@ -332,6 +332,10 @@ namespace Game.Five
                                     // alternate from black in file order.
                                     DropStone(move);
 
+                                }
+                                else if (x.Name.LocalName.Equals("Exchange"))
+                                {
+                                    ExchangePlayers();
                                 }
                             }
                             // Any mode value other than "Play" opens the game in review, with

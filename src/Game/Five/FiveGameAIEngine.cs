@@ -327,7 +327,7 @@ namespace Game.Five
                         if (score > maxScore)
                         {
                             maxScore = score;
-                            bestEP = secondEP;
+                            bestEP = firstArray[x, y];
                         }
                     }
                 }
@@ -411,7 +411,7 @@ namespace Game.Five
                                 if (score > maxScore)
                                 {
                                     maxScore = score;
-                                    bestEP = secondEP;
+                                    bestEP = firstArray[x, y];
                                 }
                             }
                             break;
@@ -446,14 +446,15 @@ namespace Game.Five
                         if (score > vr)
                         {
                             vr = score;
+                            vi = 1;
                             bestEP = firstEP;
                         }
                         else if (score == vr)
                         {
-                            // Breaks ties at random. vi counts the ties seen so far, and a tied
-                            // cell replaces the current pick with probability 1/vi, so
-                            // equal-scored cells share the choice. Because vr starts at 0, a cell
-                            // must score above 0 before it can be picked at all.
+                            // Breaks ties at random. vi counts the cells seen so far with the best
+                            // score, and a tied cell replaces the current pick with probability
+                            // 1/vi, so equal-scored cells share the choice. Because vr starts at
+                            // 0, a cell must score above 0 before it can be picked at all.
                             if (rand.Next(0, ++vi) == 0)
                             {
                                 bestEP = firstEP;

@@ -13,8 +13,7 @@ namespace Game.Five
     }
 
     /// <summary>
-    /// Records a swap of sides; Save writes it as an Exchange element, but Load rebuilds only
-    /// DropStone elements.
+    /// Records a swap of sides; Save writes it as an Exchange element, and Load rebuilds it.
     /// </summary>
     public class ExchangeMove : IMove
     {
