@@ -122,7 +122,7 @@ namespace DragonFive
 
             // Board visuals are bound once per page instance, before the saved board is loaded.
             ChessBoard.SetBackGroundImage(chessboard);
-            ChessBoard.SetCurserImage(crosscursor);
+            ChessBoard.SetCursorImage(crosscursor);
             ChessBoard.Load();
             ShowPlayers();
             // Subscribed after loading so no engine move arrives before the board is ready.

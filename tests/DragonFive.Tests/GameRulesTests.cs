@@ -14,7 +14,7 @@ namespace DragonFive.Tests
         public GameRulesTests()
         {
             ChessBoard.SetBackGroundImage(new Canvas());
-            ChessBoard.SetCurserImage(new Image());
+            ChessBoard.SetCursorImage(new Image());
             ChessBoard.Mode = GameMode.PlayMode;
             ChessBoard.ResetMoves();
             ExaminedPattern.UseBanRules = false;

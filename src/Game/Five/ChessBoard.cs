@@ -28,7 +28,7 @@ namespace Game.Five
 
         public static void SetBackGroundImage(Canvas canvas) { backGroundImage = canvas; }
 
-        public static void SetCurserImage(Image cursor) { cursorImage = cursor; ResetCursor(7, 7); }
+        public static void SetCursorImage(Image cursor) { cursorImage = cursor; ResetCursor(7, 7); }
 
         static short cursorX = 7;
         static short cursorY = 7;

@@ -576,7 +576,7 @@ namespace Game.Five
         /// Counts the estimated patterns strength
         /// </summary>
         /// <returns>Returns estimated patterns strength</returns>
-        public int Eestimate()
+        public int Estimate()
         {
             // The count starts at 1, so a move with no patterns still gets a positive score.
             int estimation = 1;

@@ -215,7 +215,7 @@ namespace Game.Five
                             // count 3, estimate 2 and own estimate 5 give (3<<8)+(2<<4)+5 = 805.
                             // The packing holds only while each lower key stays below its shift
                             // width.
-                            int score = (secondArray[px, py].StoneCount() << 8) + (secondArray[px, py].Eestimate() << 4) + firstEP.Eestimate();
+                            int score = (secondArray[px, py].StoneCount() << 8) + (secondArray[px, py].Estimate() << 4) + firstEP.Estimate();
                             switch (fep)
                             {
                                 case FriendlyExaminedPattern.Overline:
@@ -323,7 +323,7 @@ namespace Game.Five
                         // Uses the same kind of packing with wider shifts: the player's count<<16
                         // plus estimate<<8 plus ours. For example, 3, 2 and 5 give 196608+512+5 =
                         // 197125.
-                        int score = (secondEP.StoneCount() << 16) + (secondEP.Eestimate() << 8) + firstArray[x, y].Eestimate();
+                        int score = (secondEP.StoneCount() << 16) + (secondEP.Estimate() << 8) + firstArray[x, y].Estimate();
                         if (score > maxScore)
                         {
                             maxScore = score;
@@ -365,7 +365,7 @@ namespace Game.Five
                             board[x][y] = 0;
                             if (locked == false)
                             {
-                                int score = firstEP.Eestimate();
+                                int score = firstEP.Estimate();
                                 if (score > maxScore)
                                 {
                                     maxScore = score;
@@ -407,7 +407,7 @@ namespace Game.Five
                             board[x][y] = 0;
                             if (locked == false)
                             {
-                                int score = (secondEP.StoneCount() << 16) + (secondEP.Eestimate() << 8) + firstArray[x, y].Eestimate();
+                                int score = (secondEP.StoneCount() << 16) + (secondEP.Estimate() << 8) + firstArray[x, y].Estimate();
                                 if (score > maxScore)
                                 {
                                     maxScore = score;
@@ -442,7 +442,7 @@ namespace Game.Five
                         // Our own estimate is weighted highest here, above the player's stone
                         // count and estimate, so in quiet positions building our own shape comes
                         // first and getting in the player's way comes second.
-                        int score = (firstEP.Eestimate() << 16) + (secondArray[x, y].StoneCount() << 8) + secondArray[x, y].Eestimate();
+                        int score = (firstEP.Estimate() << 16) + (secondArray[x, y].StoneCount() << 8) + secondArray[x, y].Estimate();
                         if (score > vr)
                         {
                             vr = score;
