@@ -196,8 +196,7 @@ namespace DragonFive
             // Re-enables the page before the move is applied, because a game-ending move disables
             // it again.
             this.IsEnabled = true;
-            IMove computerMove = args.Move;
-            CheckComputerMove(computerMove);
+            CheckComputerMove(args.Move);
         }
 
         private void Tap_LeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -261,17 +260,17 @@ namespace DragonFive
                 ObjectAnimationUsingKeyFrames animation = new ObjectAnimationUsingKeyFrames();
 
                 DiscreteObjectKeyFrame k1 = new DiscreteObjectKeyFrame();
-                k1.KeyTime = System.TimeSpan.FromSeconds(0);
+                k1.KeyTime = TimeSpan.FromSeconds(0);
                 k1.Value = "Visible";
                 DiscreteObjectKeyFrame k2 = new DiscreteObjectKeyFrame();
                 // Each stone is visible for 500 ms and hidden for 500 ms of a 1 second cycle,
                 // repeated forever.
-                k2.KeyTime = System.TimeSpan.FromMilliseconds(500);
+                k2.KeyTime = TimeSpan.FromMilliseconds(500);
                 k2.Value = "Collapsed";
                 animation.KeyFrames.Add(k1);
                 animation.KeyFrames.Add(k2);
                 animation.Duration = new Duration(new TimeSpan(0, 0, 1));
-                animation.RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
+                animation.RepeatBehavior = RepeatBehavior.Forever;
 
                 this.gameOver.Children.Add(animation);
                 Storyboard.SetTargetProperty(animation, new PropertyPath("Visibility"));

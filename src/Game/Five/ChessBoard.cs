@@ -162,26 +162,26 @@ namespace Game.Five
         public static void CursorMoveLeft()
         {
             if (cursorX - 1 >= 0)
-                ResetCursor(cursorX = (short)(cursorX - 1), cursorY);
+                ResetCursor((short)(cursorX - 1), cursorY);
         }
 
         public static void CursorMoveRight()
         {
             if (cursorX + 1 < 15)
-                ResetCursor(cursorX = (short)(cursorX + 1), cursorY);
+                ResetCursor((short)(cursorX + 1), cursorY);
         }
 
         public static void CursorMoveUp()
         {
             if (cursorY - 1 >= 0)
-                ResetCursor(cursorX, cursorY = (short)(cursorY - 1));
+                ResetCursor(cursorX, (short)(cursorY - 1));
         }
 
         public static void CursorMoveDown()
 
         {
             if (cursorY + 1 < 15)
-                ResetCursor(cursorX, cursorY = (short)(cursorY + 1));
+                ResetCursor(cursorX, (short)(cursorY + 1));
         }
 
         /// <summary>
@@ -298,8 +298,7 @@ namespace Game.Five
                 IMove im = moves[i];
                 if (im is DropStoneMove)
                 {
-                    DropStoneMove sm = im as DropStoneMove;
-                    return sm;
+                    return im as DropStoneMove;
                 }
             }
             return null;
@@ -315,9 +314,8 @@ namespace Game.Five
                     using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(currentGameFileName, FileMode.Open, storage))
                     {
                         ResetMoves();
-                        XElement element = null;
                         XDocument document = XDocument.Load(stream);
-                        element = document.Element("Moves");
+                        XElement element = document.Element("Moves");
                         try
                         {
                             Mode = GameMode.PlayMode;

@@ -32,10 +32,9 @@ namespace Game.Five
         /// </summary>
         private static ExaminedPattern IfDropStoneAt(short[][] board, short X, short Y, StoneColor color)
         {
-            short SCol = (short)color;
             if (board[X][Y] == 0)
             {
-                board[X][Y] = SCol;
+                board[X][Y] = (short)color;
                 ExaminedPattern ep = ExaminedPattern.Examine(board, X, Y, color);
                 board[X][Y] = 0;
                 return ep;
